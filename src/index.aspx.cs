@@ -4,13 +4,14 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Data.SqlClient;
 using System.Data;
+using System.Configuration;
 
 
 namespace Exam
 {
     public partial class _index : System.Web.UI.Page
     {
-        protected string connectionString = "data source=203.0.113.75\\sql2005_75; user id=sa; initial catalog=ExamData;password=YOUR_PASSWORD";
+        protected string connectionString = ConfigurationManager.ConnectionStrings["ExamData"].ConnectionString;
        
 
         protected void Page_Load(object sender, EventArgs e)
