@@ -47,7 +47,7 @@ namespace Exam
         /// </summary>
         public static string CheckNull(object obj)
         {
-            return (string)obj;
+            return CheckNullString(obj);
         }
         /// <summary>
         /// Overload resolution picks this for a DBNull argument typed as DBNull; an argument typed
