@@ -20,6 +20,7 @@ class SqlServer
     static readonly Encoding Gbk = Encoding.GetEncoding(936), Ucs2 = Encoding.Unicode;
     static readonly (string Name, byte Type, int Size)[] AnswerTable = { ("fUserID", IntN, 4), ("fQuestionID", IntN, 4), ("fAnswer", VarChar, 50) };
     const string MetadataQuery = "select @@trancount; SET FMTONLY ON select * from tAnswer SET FMTONLY OFF exec ..sp_tablecollations_100 N'.[tAnswer]'";
+    static readonly object Files = new object();
     static string folder;
 
     static void Main(string[] args)
@@ -162,7 +163,7 @@ class SqlServer
             parameters[name] = Value(r, TypeInfo(r));
         }
         int id;
-        lock (folder)
+        lock (Files)
         {
             string users = Path.Combine(folder, "tUser.tsv");
             id = File.Exists(users) ? File.ReadAllLines(users).Length + 1 : 1;
@@ -180,7 +181,7 @@ class SqlServer
 
     static void Append(string table, params object[] values)
     {
-        lock (folder)
+        lock (Files)
             File.AppendAllText(Path.Combine(folder, table + ".tsv"), string.Join("\t", values.Select(v => v ?? "NULL")) + "\n");
     }
 
