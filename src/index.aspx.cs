@@ -57,8 +57,14 @@ namespace Exam
 
             // With the column mappings set, source and destination columns are matched by name,
             // not by position.
-            sqlbulkcopy.WriteToServer(dt);
-            sqlbulkcopy.Close();
+            try
+            {
+                sqlbulkcopy.WriteToServer(dt);
+            }
+            finally
+            {
+                sqlbulkcopy.Close();
+            }
 
         }
 
