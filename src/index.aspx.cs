@@ -70,6 +70,10 @@ namespace Exam
 
         protected void Button1_Click(object sender, EventArgs e)
         {
+            if (!Page.IsValid)
+            {
+                return;
+            }
 
             DataTable dt = new DataTable();
             dt.Columns.Add("UserID", typeof(int));

@@ -46,15 +46,15 @@ namespace Exam.Tests
                         Thread.Sleep(200);
                     }
                 Assert.Contains("提交答卷成功！", await Submit("13800138000"));
-                Assert.Contains("提交答卷成功！", await Submit("   "));
+                Assert.DoesNotContain("提交答卷成功！", await Submit(""));
             }
             finally
             {
                 database.Kill();
                 database.WaitForExit();
             }
-            Assert.Equal(new[] { "1\t张三\t13800138000\t11010519491231002X", "2\t张三\tNULL\t11010519491231002X" }, File.ReadAllLines(Path.Combine(folder, "tUser.tsv")));
-            Assert.Equal(new[] { "1\t1\tB", "1\t2\tAC", "1\t3\tD", "2\t1\tB", "2\t2\tAC", "2\t3\tD" }, File.ReadAllLines(Path.Combine(folder, "tAnswer.tsv")));
+            Assert.Equal(new[] { "1\t张三\t13800138000\t11010519491231002X" }, File.ReadAllLines(Path.Combine(folder, "tUser.tsv")));
+            Assert.Equal(new[] { "1\t1\tB", "1\t2\tAC", "1\t3\tD" }, File.ReadAllLines(Path.Combine(folder, "tAnswer.tsv")));
             Directory.Delete(folder, true);
             Assert.Contains("系统错误，请和系统管理员联系！", await Submit("13800138000"));
         }
