@@ -5,7 +5,7 @@ set -e
 cd "$(dirname "$0")"
 trap 'kill $(jobs -p) 2>/dev/null; wait' EXIT
 dotnet build src -v q --disable-build-servers
-fastcgi-mono-server4 /applications=/:src /socket=tcp:127.0.0.1:9000 &
+MONO_TRACE_LISTENER=Console.Error fastcgi-mono-server4 /applications=/:src /socket=tcp:127.0.0.1:9000 &
 nginx -p "$PWD" -c nginx.conf -e stderr &
 if [ "$1" = test ]; then
     dotnet test tests/Exam.Tests --disable-build-servers

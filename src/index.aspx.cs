@@ -168,8 +168,9 @@ namespace Exam
                 #endregion
                 Label1.Text = "提交答卷成功！ ";
             }
-            catch
+            catch (Exception ex)
             {
+                System.Diagnostics.Trace.TraceError(ex.ToString());
                 Label1.Text = "系统错误，请和系统管理员联系！";
 
             }
