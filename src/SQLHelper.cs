@@ -34,7 +34,7 @@ namespace Exam
         public static SqlParameter MakeInParam(string ParamName, object Value)
         {
             // The type is inferred from Value, and no size or direction is set.
-            return new SqlParameter(ParamName, Value); ;
+            return new SqlParameter(ParamName, Value);
         }
 
 
